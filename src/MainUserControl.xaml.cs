@@ -1160,10 +1160,9 @@ namespace Poseidon
                 ob[3].room = ob[2].room;
                 ob[2].room = 0;
 
-                // The rod and undies drop only on the first opening, while the rod is still at 0.
-                // After they are joined into the crowbar the rod is back at 0, so opening again
-                // drops them again.
-                if (ob[4].room == 0)
+                // The rod and undies drop only on the first opening, while the undies are still at
+                // 0; the rod goes back to 0 when it becomes the crowbar, the undies never do.
+                if (ob[5].room == 0)
                 {
                     szActionDescription += "Something fell to the floor.\n";
                     ob[4].room = cp;
@@ -1194,6 +1193,7 @@ namespace Poseidon
                 }
 
                 WithWhatPrompt withWhatPrompt = new WithWhatPrompt();
+                withWhatPrompt.PromptText = verb_str + " with what?";
                 // A modal window asks what to use; only the answer text matters, and the tool is
                 // checked after it.
                 withWhatPrompt.ShowDialog();
@@ -1245,6 +1245,7 @@ namespace Poseidon
                 }
 
                 WithWhatPrompt withWhatPrompt = new WithWhatPrompt();
+                withWhatPrompt.PromptText = verb_str + " with what?";
                 withWhatPrompt.ShowDialog();
 
                 // "BAR" needs an exact match because it is three letters; "CROW" is compared by
@@ -1406,6 +1407,7 @@ namespace Poseidon
             }
 
             WithWhatPrompt withWhatPrompt = new WithWhatPrompt();
+            withWhatPrompt.PromptText = verb_str + " with what?";
             withWhatPrompt.ShowDialog();
 
             if ((withWhatPrompt.Response.Length < 4)
@@ -1532,9 +1534,9 @@ namespace Poseidon
                     return;
 
                 case NounType.HOLE:
-                    // The wrench is lying under the hole; the escape needs the room where the
-                    // ceiling was chopped.
-                    if (ob[29].room == cp)
+                    // The drilled hole is too small to go through; the escape needs the room where
+                    // the ceiling was chopped.
+                    if (ob[22].room == cp)
                     {
                         szActionDescription +=
                             "Don't you think it'd be a taut squeeze?\n";
@@ -1637,9 +1639,8 @@ namespace Poseidon
 
         void verb_flush()
         {
-            // This tests only the toilet's room: flushing kills in any room except the one holding
-            // the toilet.
-            if (ob[16].room == cp)
+            // Flushing kills only under the toilet; elsewhere there is nothing to flush.
+            if (ob[16].room != cp)
             {
                 szActionDescription += "You can't do that ... yet!\n";
                 return;
