@@ -2026,6 +2026,7 @@ namespace Poseidon
                 {
                     szActionDescription += "Error reading \"" + path + "\":\n"
                         + exc.Message + "\n";
+                    inFile.Close();
                     adventure_over();
                     return false;
                 }
