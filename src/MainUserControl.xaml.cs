@@ -138,7 +138,7 @@ namespace Poseidon
             {
                 // Remove the first line
                 int ixFirstNL;
-                ixFirstNL = szActionDescription.IndexOf((char)'\n');
+                ixFirstNL = szActionDescription.IndexOf('\n');
                 // With no newline left nothing can be removed by line, so the oversized text is
                 // kept as is.
                 if (ixFirstNL == -1)
@@ -493,12 +493,12 @@ namespace Poseidon
                     NounType guessingNoun = NounType.none;
                     // The search starts after none so that a typed word is never read as the empty
                     // noun.
-                    guessingNoun = (NounType)((int)guessingNoun+1);
-                    while ((int)guessingNoun < (int)NounType.last &&
+                    guessingNoun++;
+                    while (guessingNoun < NounType.last &&
                         szWordToLookUp != nouns[(int)guessingNoun])
-                        guessingNoun = (NounType)((int)guessingNoun + 1);
+                        guessingNoun++;
 
-                    if ((int)guessingNoun < (int)NounType.last)
+                    if (guessingNoun < NounType.last)
                     {
                         noun = guessingNoun;
                     }
@@ -544,7 +544,7 @@ namespace Poseidon
                 case 5:
                 case 6:
                     // Verbs 1 to 6 map to exit indexes 0 to 5.
-                    move_dir((int)verb - 1);
+                    move_dir(verb - 1);
                     break;
 
                 case 7:
@@ -1994,29 +1994,17 @@ namespace Poseidon
                 {
                     for (int j = 0; j < ob.Length; j++)
                     {
-                        string line = inFile.ReadLine();
                         // Any missing or bad line throws into the catch below. By then some values
                         // may already be overwritten, which is why the game is then ended.
-                        ob[j].room = int.Parse(line);
+                        ob[j].room = int.Parse(inFile.ReadLine());
                     }
 
-                    string line1 = inFile.ReadLine();
-                    p[3].exit[0] = int.Parse(line1);
-
-                    line1 = inFile.ReadLine();
-                    p[8].exit[4] = int.Parse(line1);
-
-                    line1 = inFile.ReadLine();
-                    cp = int.Parse(line1);
-
-                    line1 = inFile.ReadLine();
-                    wearingBag = bool.Parse(line1);
-
-                    line1 = inFile.ReadLine();
-                    turnedValve = bool.Parse(line1);
-
-                    line1 = inFile.ReadLine();
-                    turnsRemaining = int.Parse(line1);
+                    p[3].exit[0] = int.Parse(inFile.ReadLine());
+                    p[8].exit[4] = int.Parse(inFile.ReadLine());
+                    cp = int.Parse(inFile.ReadLine());
+                    wearingBag = bool.Parse(inFile.ReadLine());
+                    turnedValve = bool.Parse(inFile.ReadLine());
+                    turnsRemaining = int.Parse(inFile.ReadLine());
 
                     inFile.Close();
 
